@@ -1,0 +1,8 @@
+namespace Progress.Common.Exception;
+
+using System;
+
+public interface IChainableException
+{
+    System.Exception Previous { get; }
+}

@@ -1,0 +1,10 @@
+namespace Progress.Common.Util;
+using System;
+
+/// <summary>
+/// Use to designate an object as being Watchable.
+/// </summary>
+public interface IWatchable
+{
+    void watchEvent();
+}

@@ -1,0 +1,10 @@
+namespace Progress.Java.Lang
+{
+    using System;
+    public class StringBuffer
+    {
+        public StringBuffer()
+        {
+        }
+    }
+}

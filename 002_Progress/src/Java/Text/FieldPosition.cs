@@ -1,0 +1,9 @@
+namespace Progress.Java.Text
+{
+    public class FieldPosition
+    {
+        public FieldPosition()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Progress.Java.Util
+{
+    using System;
+    public class LinkedList : List
+    {
+        public LinkedList()
+        {
+        }
+    }
+}

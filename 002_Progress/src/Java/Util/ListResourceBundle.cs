@@ -1,0 +1,10 @@
+namespace Progress.Java.Util
+{
+    using System;
+    public class ListResourceBundle : ResourceBundle
+    {
+        public ListResourceBundle()
+        {
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using g;
+using Progress;
+using Progress.ClrBridge;
+using System.Runtime;
+using ATL;
+using Progress.Messages;
+using g.Win32;
+using System.Runtime.ConstrainedExecution;
+using System.Security;
+using System.Runtime.CompilerServices;
+
+partial class Module1
+{
+
+	internal unsafe static void ReleaseAtlData(ATL.bv* me)
+	{
+		afz((ATL.da*)me);
+	}
+
+	internal static void ThrowOutOfMemory()
+	{
+		zs(-2147024882);
+	}
+
+}

@@ -1,0 +1,21 @@
+using g;
+using Progress;
+using Progress.ClrBridge;
+using System.Runtime;
+using ATL;
+using Progress.Messages;
+using g.Win32;
+using System.Runtime.ConstrainedExecution;
+using System.Security;
+using System.Runtime.CompilerServices;
+
+partial class Module1
+{
+
+    internal unsafe static ITypeBrowser* TypeBrowserAssign(ITypeBrowser* me, ITypeBrowser* other)
+    { return me; }
+
+    internal unsafe static ITypeBrowser* TypeBrowserCopy(ITypeBrowser* me, ITypeBrowser* other)
+    { return me; }
+
+}

@@ -1,0 +1,7 @@
+using System;
+
+namespace Progress.ClrBridge {
+   public interface IAblProxy {
+       ProxyHandleHolder PHH {get; set;}
+   }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Progress.ClrBridge
+{
+    public interface IClassInfo
+    {
+        string Name { get; }
+    }
+}

@@ -1,0 +1,64 @@
+  namespace Progress.Data {
+    using Progress.ClrBridge;
+    using Progress.Message;
+
+    public class ChildrenAllowNew {
+      private DataSource[] _dataSrcs;
+
+      private ProHandle[] _bufferHdls;
+
+      internal ChildrenAllowNew(DataSource[] dataSrcs, ProHandle[] bufferHdls) {
+        _dataSrcs = dataSrcs;
+        _bufferHdls = bufferHdls;
+      }
+
+      public bool this[string bufName] {
+        get {
+          for (int i = 1; i < _dataSrcs.Length; i++) {
+            if (bufName.Equals(_dataSrcs[i]._bufferName))
+              return _dataSrcs[i].AllowNew;
+          }
+          throw new System.IndexOutOfRangeException(ProMessage.GetMessage(BRMsg.brMSG051, bufName, "ChildrenAllowNew"));
+        }
+
+        set {
+          bool hasBuffer = false;
+
+          for (int i = 1; i < _dataSrcs.Length; i++) {
+            if (bufName.Equals(_dataSrcs[i]._bufferName)) {
+              hasBuffer = true;
+              _dataSrcs[i].AllowNew = value;
+            }
+          }
+          if (!hasBuffer) {
+            throw new System.IndexOutOfRangeException(ProMessage.GetMessage(BRMsg.brMSG051, bufName, "ChildrenAllowNew"));
+          }
+        }
+      }
+
+      public bool this[ProHandle bufHdl] {
+        get {
+          for (int i = 1; i < _bufferHdls.Length; i++) {
+            if ((ulong)_bufferHdls[i] == (ulong)bufHdl) {
+              return _dataSrcs[i].AllowNew;
+            }
+          }
+          throw new System.IndexOutOfRangeException(ProMessage.GetMessage(BRMsg.brMSG051, "", "ChildrenAllowNew"));
+        }
+
+        set {
+          bool hasBuffer = false;
+
+          for (int i = 1; i < _bufferHdls.Length; i++) {
+            if ((ulong)_bufferHdls[i] == (ulong)bufHdl) {
+              hasBuffer = true;
+              _dataSrcs[i].AllowNew = value;
+            }
+          }
+          if (!hasBuffer) {
+            throw new System.IndexOutOfRangeException(ProMessage.GetMessage(BRMsg.brMSG051, "", "ChildrenAllowNew"));
+          }
+        }
+      }
+    }
+  }
