@@ -30,7 +30,7 @@ namespace Progress.ClrBridge
         /// This is where the windows messages get sent when they are directed to this
         /// window.  Socket and debugger messages are handed to the brgClrToPro bridge.
         /// </summary>
-        protected override void WndProc(ref Message msg)
+        protected override void WndProc(ref System.Windows.Forms.Message msg)
         {
             switch (msg.Msg)
             {

@@ -221,7 +221,7 @@ namespace Progress.ClrBridge {
 
       public static float ToSingle(UInt96 intval)
       {
-         return (float)0.0;
+         return (float)new Decimal((int)intval.lesser, (int)intval.medial, (int)intval.higher, false, 0);
       }
 
       public String ToString(IFormatProvider provider)

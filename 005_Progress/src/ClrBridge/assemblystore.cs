@@ -62,7 +62,7 @@ namespace Progress.ClrBridge
                 if (value == null || value.Equals("")) {
                     _assembliesPath = System.Environment.CurrentDirectory;
                 }
-                _filename = _assembliesPath + @"\assemblies.xml";
+                _filename = Path.Combine(_assembliesPath, "assemblies.xml");
 
                 /* Whenever the path changes, we need to watch a new assemblies.xml file. */
                 WatchAssemblies();

@@ -1,5 +1,4 @@
 using System;
-using Progress.Lang;
 
 namespace Progress.Data
 {
