@@ -182,5 +182,10 @@ public struct jcMsg_Fields
     public const long jcMSG170 = 9998;
     public const long jcMSG171 = 9999;
     public const long jcMSG172 = 12017;
+    public const long jcMSG184 = 12029;
+    public const long jcMSG193 = 12038;
+    public const long jcMSG195 = 12040;
+    public const long jcMSG196 = 12041;
+    public const long jcMSG197 = 12042;
 }
 #pragma warning restore 1591

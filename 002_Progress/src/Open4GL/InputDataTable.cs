@@ -226,7 +226,7 @@ namespace Progress.Open4GL
       {
          throw new DataException();
       }
-      public virtual void updateCharacterStream(int columnIndex, StreamReader x, int length)
+      public virtual void updateCharacterStream(int columnIndex, System.IO.StreamReader x, int length)
       {
          throw new DataException();
       }
@@ -290,7 +290,7 @@ namespace Progress.Open4GL
       {
          throw new DataException();
       }
-      public virtual void updateCharacterStream(String columnName, StreamReader reader, int length)
+      public virtual void updateCharacterStream(String columnName, System.IO.StreamReader reader, int length)
       {
          throw new DataException();
       }

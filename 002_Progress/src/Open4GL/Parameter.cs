@@ -278,6 +278,13 @@ namespace Progress.Open4GL
         /// </summary>
         public const int PRO_LASTTYPE = PRO_INT64;
 
+        // The type names ParameterSet uses for the PRO_ types.
+        public const int BOOLEAN = PRO_LOGICAL, CHARACTER = PRO_CHARACTER, INTEGER = PRO_INTEGER, INT64 = PRO_INT64,
+            DECIMAL = PRO_DECIMAL, DATE = PRO_DATE, DATETIME = PRO_DATETIME, DATETIME_TZ = PRO_DATETIMETZ,
+            RAW = PRO_RAW, ROWID = PRO_ROWID, HANDLE = PRO_WIDGETHANDLE, COM_HANDLE = PRO_COMHANDLE,
+            MEMPTR = PRO_MEMPTR, LONGCHAR = PRO_LONGCHAR, DATATABLE = PRO_TEMPTABLE, DATASET = PRO_DATASET,
+            DYNAMIC_DATATABLE = PRO_TABLEHANDLE, DYNAMIC_DATASET = PRO_DATASETHANDLE;
+
         #region Constant Variables Declarations
 
         // The constants below identify OpenEdge type names.

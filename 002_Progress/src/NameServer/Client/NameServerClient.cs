@@ -117,7 +117,7 @@ namespace Progress.NameServer.Client
                     }
                     catch (Exception )
                     {
-                        throw new HostUnknownException(nameServerAddress);
+                        throw new NetSocket.HostUnknownException(nameServerAddress);
                     }
                 }
             }

@@ -696,7 +696,7 @@ public class O4GLDataTable
     
     private void positionCol(int pos)
     {
-        Tracer trace = Progress.Open4GL.DynamicAPI.RunTimeProperties.tracer;
+        Tracer trace = Progress.Open4GL.RunTimeProperties.tracer;
         trace.print("request column position " + pos, 7);
         noValue = false;
         try

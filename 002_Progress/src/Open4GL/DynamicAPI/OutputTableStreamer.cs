@@ -212,8 +212,8 @@ namespace Progress.Open4GL.DynamicAPI
 								for (int x = 0; x < currMDI.MetaData.NumRelations; x++)
 								{
 									DataRelationMetaData temp = dsmdCurrent.drmd[x];
-									System.Data.DataTable child = output.DataSet.Tables[temp.ChildIx];
-									System.Data.DataTable parent = output.DataSet.Tables[temp.ParentIx];
+									System.Data.DataTable child = output.DataSet.Tables[temp.ChildIx - 1];
+									System.Data.DataTable parent = output.DataSet.Tables[temp.ParentIx - 1];
 									System.Data.DataColumn[] child_cols = new System.Data.DataColumn[temp.NumPairs];
 									System.Data.DataColumn[] parent_cols = new System.Data.DataColumn[temp.NumPairs];
 									for (int i1 = 0; i1 < temp.NumPairs; i1++)

@@ -1,6 +1,5 @@
 using System;
 using Progress.Open4GL;
-using Progress.Open4GL.DataSorter;
 using Progress.Java.Lang;
 using Progress.Java.Util;
 

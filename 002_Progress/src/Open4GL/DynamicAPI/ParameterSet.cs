@@ -6,7 +6,6 @@ namespace Progress.Open4GL.DynamicAPI
     using Progress.Open4GL;
     using Progress.Open4GL.Exceptions;
     using Progress.Open4GL.DynamicAPI;
-    using SupportClass = Progress.Open4GL.SupportClass;
 
 
     /// <summary>
@@ -1788,7 +1787,7 @@ namespace Progress.Open4GL.DynamicAPI
                             objString = ((Handle)obj).Long.ToString();
                         }
                         if (obj is System.Globalization.GregorianCalendar) {
-                            objString = Progress.Open4GL.SupportClass.CalendarManager.manager.GetDateTime((System.Globalization.GregorianCalendar)(obj)).ToString("r");
+                            objString = SupportClass.CalendarManager.manager.GetDateTime((System.Globalization.GregorianCalendar)(obj)).ToString("r");
                         }
                     }
 

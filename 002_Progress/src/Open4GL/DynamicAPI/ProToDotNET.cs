@@ -1,7 +1,5 @@
 using System;
 using Progress.Open4GL.Exceptions;
-using Progress.Common.DataTypes;
-using Progress.Open4GL.Dynamic;
 using System.Globalization;
 using System.IO;
 using System.Text;

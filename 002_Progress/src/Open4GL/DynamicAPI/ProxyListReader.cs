@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-using Tracer = Progress.Open4GL.Tracer;
+using Tracer = Progress.Open4GL.DynamicAPI.Tracer;
 using AppServerConnection = Progress.Open4GL.DynamicAPI.AppServerConnection;
 using Session = Progress.Open4GL.DynamicAPI.Session;
 using ProDataException = Progress.Open4GL.Exceptions.ProDataException;

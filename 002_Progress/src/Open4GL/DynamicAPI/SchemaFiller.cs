@@ -10,7 +10,6 @@ using System.Collections;
 namespace Progress.Open4GL.DynamicAPI
 {
 
-    using ClientException = Progress.Open4GL.Exceptions.ClientException;
     using Open4GLException = Progress.Open4GL.Exceptions.Open4GLException;
     using ProDataException = Progress.Open4GL.Exceptions.ProDataException;
     using OutputSetException = Progress.Open4GL.Exceptions.OutputSetException;

@@ -8,7 +8,6 @@ using System.Text;
 
 namespace Progress.Open4GL.DynamicAPI
 {
-	using ClientException			   = Progress.Open4GL.Exceptions.ClientException;
 	using ConnectException		   = Progress.Open4GL.Exceptions.ConnectException;
 	using SystemErrorException	   = Progress.Open4GL.Exceptions.SystemErrorException;
 	using ProDataException		   = Progress.Open4GL.Exceptions.ProDataException;

@@ -117,9 +117,9 @@ namespace Progress.Open4GL.DynamicAPI
         }
         
         string tableName = null;
-        if (dtmd.TableName != null && dtmd.TableName.Length != 0)
+        if (dtmd.BufferName != null && dtmd.BufferName.Length != 0)
         {
-          tableName = dtmd.TableName;
+          tableName = dtmd.BufferName;
         }
         if (tableName == null)
         {

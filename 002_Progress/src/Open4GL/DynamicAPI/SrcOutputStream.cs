@@ -4,6 +4,7 @@ namespace Progress.Open4GL.DynamicAPI
     using System;
     using System.IO;
     using Progress.Open4GL.Broker;
+    using OutputStreamMode = Progress.Open4GL.Broker.Broker_Fields;
 
     using Progress.Open4GL.Exceptions;
     using Progress.Common.Extra;
@@ -101,7 +102,7 @@ namespace Progress.Open4GL.DynamicAPI
     /// <param name="b">A byte. </param>
     /// <exception cref="IOException"> if there is a broker error
     /// </exception>
-		public void WriteByte(byte b)
+		public override void WriteByte(byte b)
 		{
 			WriteByte((int) b);
 		}

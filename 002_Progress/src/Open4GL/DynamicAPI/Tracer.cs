@@ -79,6 +79,9 @@ namespace Progress.Open4GL.DynamicAPI
       public const System.String DEF_EXEC_ENV_ID = "O4GL ";
       /// <summary> default subsystem ID used in MTrace</summary>
       public const System.String DEF_SUBSYSTEM_ID = "Trace";
+      /// <summary> trace levels of parameter handling and of every output value</summary>
+      public const int PARAM = 3;
+      public const int ALL_FIELD_VALUES = 4;
 
       /// <summary>  Logger instance to use
       /// </summary>

@@ -31,7 +31,7 @@ namespace Progress.Open4GL.Exceptions
 			}
 		}
 
-		public virtual string ProcReturnString
+		public override string ProcReturnString
 		{
 			get
 			{

@@ -3,7 +3,6 @@ using Progress.Open4GL.Exceptions;
 using Progress.Open4GL.DynamicAPI;
 using Progress.Open4GL.Proxy;
 using Progress.Open4GL;
-using Progress.Open4GL.TrustManagement;
 using Progress.Common.EhnLog;
 using Progress.Common.Util;
 using Progress.Message;

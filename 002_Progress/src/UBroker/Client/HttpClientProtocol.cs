@@ -103,7 +103,7 @@ namespace Progress.UBroker.Client
             }
         }
 
-        public void init(IPoolProps protocolOptions, Logger loggingObject, System.Int32 loggingDestination)
+        public override void init(IPoolProps protocolOptions, Logger loggingObject, System.Int32 loggingDestination)
         {
             base.init(protocolOptions, loggingObject, loggingDestination);
             if (!m_HTTPClientInitialized)
@@ -285,7 +285,7 @@ namespace Progress.UBroker.Client
 
         // prop is a "valrivia." prefixed property name. Prop has already been checked
         // for validity.
-        public void setDynamicProtocolProperty(System.String propertyName, System.String propertyValue)
+        public override void setDynamicProtocolProperty(System.String propertyName, System.String propertyValue)
         {
             base.setDynamicProtocolProperty(propertyName, propertyValue);
             if (propertyName.ToLower().Equals("valrivia.http.timeout"))
@@ -998,7 +998,7 @@ namespace Progress.UBroker.Client
                 if (msgbuf == null) {
                     ubResponse = sendHttpRequest_GET(connection, outMsg, operationName, aiaMsgId);
                 } else {
-                    if( m_webRequest == null || m_webRequest.RQCHUNKINGSTATE == UBWebRequest.RQ_OLDWAY){
+                    if( m_webRequest == null || m_webRequest.RQCHUNKINGSTATE == UBWebRequest.UBRQ_CHUNK_NONE){
                         String urlstr = m_connectURL.getURLString();
                         // add the connection i.d. queryparm as well as the existing header
                         if(m_aiaConnectionId != null){
@@ -1009,26 +1009,26 @@ namespace Progress.UBroker.Client
                     int lastUBCode = outMsg.lastUbMsgRequestCode();
                     switch(m_webRequest.RQCHUNKINGSTATE)
                     {
-                    case UBWebRequest.RQ_OLDWAY:
+                    case UBWebRequest.UBRQ_CHUNK_NONE:
                         if( (lastUBCode == UBMSG_REQ_CHANGE) && chunkRequests())
                         {
-                            m_webRequest.RQCHUNKINGSTATE = UBWebRequest.RQ_FIRSTCHUNK;
+                            m_webRequest.RQCHUNKINGSTATE = UBWebRequest.UBRQ_CHUNK_FIRST;
                         }
                         ubResponse = sendHttpRequest_only_first(connection, outMsg, operationName, aiaMsgId);
                         if( (lastUBCode == UBMSG_REQ_CHANGE) && chunkRequests())
                         {
-                            m_webRequest.RQCHUNKINGSTATE = UBWebRequest.RQ_CHUNKING;
+                            m_webRequest.RQCHUNKINGSTATE = UBWebRequest.UBRQ_CHUNK_NEXT;
                         }
                         break;
-                    case UBWebRequest.RQ_CHUNKING:
+                    case UBWebRequest.UBRQ_CHUNK_NEXT:
                         if( lastUBCode == UBMSG_REQ_EXECUTE)
                         {
-                            m_webRequest.RQCHUNKINGSTATE = UBWebRequest.RQ_FINALCHUNK;
+                            m_webRequest.RQCHUNKINGSTATE = UBWebRequest.UBRQ_CHUNK_LAST;
                         }
                         ubResponse = sendHttpRequest_middle_last(connection, outMsg, operationName, aiaMsgId);
                         if( lastUBCode == UBMSG_REQ_EXECUTE)
                         {
-                            m_webRequest.RQCHUNKINGSTATE = UBWebRequest.RQ_OLDWAY;
+                            m_webRequest.RQCHUNKINGSTATE = UBWebRequest.UBRQ_CHUNK_NONE;
                         }
                         break;
                     default:

@@ -36,7 +36,7 @@ namespace Progress.UBroker.Util
                                                     "appserver",
                                                     "http",
                                                     "https",
-                                                    "appserverDC"
+                                                    "appserverDC", "appserverS", "appserverDCS"
                                                 };
 
         public const String DEF_PROTOCOL = "AppServer";
