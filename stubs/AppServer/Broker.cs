@@ -20,20 +20,24 @@ namespace AppServer
         private static int connections;
 
         private readonly TcpClient client;
-        private readonly Stream stream;
+        private readonly Func<Stream, Stream> secure;
+        private Stream stream;
         private readonly int port;
         private readonly MemoryStream request = new MemoryStream();
         private bool stopped;
         private int seqnum;
+        private readonly AgentSession session = new AgentSession();
 
-        private Broker(TcpClient client, int port)
+        private Broker(TcpClient client, int port, Func<Stream, Stream> secure)
         {
             this.client = client;
             this.port = port;
+            this.secure = secure;
             stream = client.GetStream();
         }
 
-        public static void Listen(IPAddress[] addresses, int port)
+        // secure (Tls.Accept) wraps each connection's stream, for a TLS broker port
+        public static void Listen(IPAddress[] addresses, int port, Func<Stream, Stream> secure = null)
         {
             foreach (IPAddress address in addresses.Distinct())
             {
@@ -44,7 +48,7 @@ namespace AppServer
                     while (true)
                     {
                         TcpClient client = listener.AcceptTcpClient();
-                        Background(new Broker(client, port).Run);
+                        Background(new Broker(client, port, secure).Run);
                     }
                 });
             }
@@ -61,6 +65,8 @@ namespace AppServer
             {
                 try
                 {
+                    if (secure != null)
+                        stream = secure(stream);
                     ubAppServerMsg msg;
                     while ((msg = ReadMsg()) != null && Answer(msg))
                     {
@@ -80,6 +86,7 @@ namespace AppServer
             switch (msg.getubRq())
             {
                 case ubMsg.UBRQ_CONNECT:
+                case ubMsg.UBRQ_XID:
                     Send(ConnectAck(msg));
                     return true;
                 case ubMsg.UBRQ_WRITEDATA:
@@ -88,7 +95,7 @@ namespace AppServer
                 case ubMsg.UBRQ_WRITEDATALAST:
                     request.Write(msg.Msgbuf, 0, msg.Buflen);
                     int reason = (msg.getubRqExt() >> 8) & 0xFF;
-                    SendAnswer(msg, Open4GL.Run(request.ToArray(), stopped || reason != ubConstants_Fields.RQ_CLOSE_OK));
+                    SendAnswer(msg, Open4GL.Run(request.ToArray(), stopped || reason != ubConstants_Fields.RQ_CLOSE_OK, session));
                     request.SetLength(0);
                     stopped = false;
                     return true;
@@ -110,16 +117,18 @@ namespace AppServer
             }
         }
 
-        // CONNECT is accepted as is (no Connect procedure); the answer carries no redirect port
-        // (ubRspExt 0), so the client stays on this connection.
+        // CONNECT (session-managed) and XID (session-free) are accepted as is (no Connect procedure); the
+        // answer carries no redirect port (ubRspExt 0), so the client stays on this connection.
         private ubAppServerMsg ConnectAck(ubAppServerMsg connect)
         {
             string connectionID = "localhost::" + port + "::" + Interlocked.Increment(ref connections);
+            session.ConnectionID = connectionID;
+            session.SessionFree = connect.getubRq() == ubMsg.UBRQ_XID;
             byte[] id = ubAppServerMsg.newNetByteArray(connectionID);
             // condition, error number, error message (none), connection flags, 8 unused bytes, connection ID
             byte[] body = new byte[14 + id.Length];
             Array.Copy(id, 0, body, 14, id.Length);
-            ubAppServerMsg ack = NewMsg(connect, ubMsg.UBRQ_RSPCONN, ubAppServerMsg.CSMSSG_CONNECT_ACK, body);
+            ubAppServerMsg ack = NewMsg(connect, session.SessionFree ? ubMsg.UBRQ_RSPXID : ubMsg.UBRQ_RSPCONN, ubAppServerMsg.CSMSSG_CONNECT_ACK, body);
             if (connect.getubVer() != ubMsg.UBMSG_PROTOCOL_V0)
             {
                 ack.appendTlvField(ubMsg.TLVTYPE_PROP_OE_MAJOR_VERS, "11");

@@ -1,8 +1,10 @@
 // Stand-in for the Progress NameServer, which can't be had here. Answers the broker lookup
 // datagram as NameServerClient and MsgUtil (002) write and read it: the header, the request
 // number, the client type, the application service and the number of brokers wanted; the answer
-// lists this stand-in's broker for the application services it serves, and none for the others.
+// lists the stand-in's broker that serves the application service (its TCP or its TLS broker), and
+// none for the others.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -17,7 +19,8 @@ namespace AppServer
         // The request's message code is 3 (MsgUtil.writeHeader in NameServerClient); the answer's is the next.
         private const int MSG_BROKER_LIST = 4;
 
-        public static void Listen(IPAddress[] addresses, int port, int brokerPort, string[] services)
+        // brokers: the broker port of each application service (names compared without case)
+        public static void Listen(IPAddress[] addresses, int port, IDictionary<string, int> brokers)
         {
             foreach (IPAddress address in addresses.Distinct())
             {
@@ -30,7 +33,7 @@ namespace AppServer
                         byte[] request = udp.Receive(ref from);
                         try
                         {
-                            byte[] answer = Answer(request, brokerPort, services);
+                            byte[] answer = Answer(request, brokers);
                             udp.Send(answer, answer.Length, from);
                         }
                         catch (Exception e)
@@ -42,14 +45,15 @@ namespace AppServer
             }
         }
 
-        private static byte[] Answer(byte[] request, int brokerPort, string[] services)
+        private static byte[] Answer(byte[] request, IDictionary<string, int> brokers)
         {
             ProBinaryReader rq = new ProBinaryReader(new MemoryStream(request));
             MsgUtil.Header header = MsgUtil.readHeader(rq);
             int requestNumber = rq.ReadInt32();
             rq.readUTF();                       // client type ("AS")
             string service = rq.readUTF();
-            bool known = services.Any(s => string.Equals(s, service, StringComparison.OrdinalIgnoreCase));
+            int brokerPort;
+            bool known = brokers.TryGetValue(service, out brokerPort);
 
             MemoryStream answer = new MemoryStream();
             ProBinaryWriter rsp = new ProBinaryWriter(answer);

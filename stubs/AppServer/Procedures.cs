@@ -22,6 +22,14 @@ namespace AppServer
         public string Procedure;
         public List<Param> Params = new List<Param>();
         public string ReturnValue;
+        // persistency mode (1 RUN PERSISTENT, 2 internal procedure, 3 plain run, 4 delete, 7 function) and
+        // the persistent procedure the request runs in; see AgentSession
+        public int Mode;
+        public int ProcId;
+        public AgentSession Session;
+        public Dictionary<string, Action<Call>> Entries;    // left by a persistent procedure's main block
+        public int NewProcId;                               // given to a RUN PERSISTENT's new procedure
+        public Param Function;                              // a function's type and value
 
         public object this[int position]
         {
@@ -54,6 +62,12 @@ namespace AppServer
             new Dictionary<string, Action<Call>>(StringComparer.OrdinalIgnoreCase)
             {
                 { "pat/p-getcaritapatient.p", GetCaritaPatient },
+                { "data/echo-scalars.p", DataProcedures.EchoScalars },
+                { "data/sum-lines.p", DataProcedures.SumLines },
+                { "data/order-totals.p", DataProcedures.OrderTotals },
+                { "persist/accumulator.p", PersistentProcedures.Accumulator },
+                { "errors/raise.p", PersistentProcedures.Raise },
+                { "session/connection.p", PersistentProcedures.Connection },
             };
 
         public static void Run(Call call)

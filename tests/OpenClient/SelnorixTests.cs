@@ -8,6 +8,9 @@ using Progress.Open4GL.Exceptions;
 using Progress.Open4GL.Proxy;
 using Xunit;
 
+// The stand-ins take free ports and RunTimeProperties is global: one test class at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace OpenEdge.Tests.OpenClient
 {
     // The stand-in AppServer (stubs/AppServer) on free loopback ports, as a child process under mono.
@@ -21,10 +24,19 @@ namespace OpenEdge.Tests.OpenClient
             BrokerPort = FreePort();
             using (var udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
                 NameServerPort = ((IPEndPoint)udp.Client.LocalEndPoint).Port;
+            process = Start(BrokerPort + " " + NameServerPort + Options);
+        }
+
+        // more of the stand-in's options (its other ports, its certificate), for a fixture that adds them
+        protected virtual string Options => "";
+
+        public static Process Start(string arguments)
+        {
             var psi = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppServer.exe") + "\" "
-                + BrokerPort + " " + NameServerPort) { UseShellExecute = false, RedirectStandardOutput = true };
-            process = Process.Start(psi);
+                + arguments) { UseShellExecute = false, RedirectStandardOutput = true };
+            var process = Process.Start(psi);
             process.StandardOutput.ReadLine();      // it says so once it listens
+            return process;
         }
 
         public static int FreePort()
@@ -36,9 +48,10 @@ namespace OpenEdge.Tests.OpenClient
             return port;
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
-            process.Kill();
+            if (!process.HasExited)
+                process.Kill();
             process.WaitForExit();
             process.Dispose();
         }

@@ -79,9 +79,9 @@ namespace Progress.Open4GL.DynamicAPI
             DateTime dtInputUTC = dtInput1.ToUniversalTime();
             DateTime dtDateUTC = dtInputUTC.Date;
             TimeSpan DtTimeUTC = dtInputUTC.TimeOfDay;
-            count = writeInt((int)DtTimeUTC.TotalMilliseconds, buffer);
             int days1 = GetDeltaDays(dtDateUTC);
-            count += writePaddedInt(days1, buffer, count);
+            count = writeInt(days1, buffer);
+            count += writePaddedInt((int)DtTimeUTC.TotalMilliseconds, buffer, count);
             count += writePaddedInt((int)offSet.TotalMinutes, buffer, count);
             streamBuffer(buffer, count);
             break;
