@@ -50,6 +50,9 @@ namespace OpenEdge.Tests.OpenClient
 
         public virtual void Dispose()
         {
+            // connections the tests left to their finalizers disconnect while the stand-in still answers
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             if (!process.HasExited)
                 process.Kill();
             process.WaitForExit();
