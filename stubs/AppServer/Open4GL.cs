@@ -20,14 +20,14 @@ namespace AppServer
         private const int ERROR_TAG = 7;
         private const int NORMAL_TAG = 8;
         // parameter types the stand-in reads and writes apart (Parameter)
-        private const int CHARACTER = 1;
-        private const int INTEGER = 4;
-        private const int MEMPTR = 11;
-        private const int TABLE = 15;
-        private const int TABLE_HANDLE = 17;
-        private const int DATASET = 36;
-        private const int DATASET_HANDLE = 37;
-        private const int LONGCHAR = 39;
+        private const int CHARACTER = Parameter.PRO_CHARACTER;
+        private const int INTEGER = Parameter.PRO_INTEGER;
+        private const int MEMPTR = Parameter.PRO_MEMPTR;
+        private const int TABLE = Parameter.PRO_TEMPTABLE;
+        private const int TABLE_HANDLE = Parameter.PRO_TABLEHANDLE;
+        private const int DATASET = Parameter.PRO_DATASET;
+        private const int DATASET_HANDLE = Parameter.PRO_DATASETHANDLE;
+        private const int LONGCHAR = Parameter.PRO_LONGCHAR;
         private const int INPUT = 1;
         private const int OUTPUT = 2;
 

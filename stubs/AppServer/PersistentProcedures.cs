@@ -8,6 +8,7 @@
 // its internal procedures or functions.
 using System;
 using System.Collections.Generic;
+using Progress.Open4GL;
 using Proc = System.Collections.Generic.KeyValuePair<string, System.Collections.Generic.Dictionary<string, System.Action<AppServer.Call>>>;
 
 namespace AppServer
@@ -15,16 +16,6 @@ namespace AppServer
     /// <summary>The AppServer session behind one client connection.</summary>
     public class AgentSession
     {
-        // persistency modes of a request (Parameter)
-        private const int PERSISTENT = 1;
-        private const int INTERNAL = 2;
-        private const int DELETE_PERSISTENT = 4;
-        private const int FUNCTION = 7;
-        private const int SINGLE_RUN = 9;
-        private const int SINGLE_RUN_FUNCTION = 10;
-        private const int SINGLETON = 11;
-        private const int SINGLETON_FUNCTION = 12;
-
         public string ConnectionID;
         public bool SessionFree;     // opened by XID (session-free), not CONNECT (session-managed)
 
@@ -42,31 +33,31 @@ namespace AppServer
             Proc proc;
             switch (call.Mode)
             {
-                case INTERNAL:
-                case FUNCTION:
+                case Parameter.INTERNAL:
+                case Parameter.FUNCTION:
                     procs.TryGetValue(call.ProcId, out proc);
                     break;
-                case DELETE_PERSISTENT:
+                case Parameter.DELETE_PERSISTENT:
                     procs.Remove(call.ProcId);
                     return;
-                case SINGLE_RUN:
-                case SINGLE_RUN_FUNCTION:
-                case SINGLETON:
-                case SINGLETON_FUNCTION:
+                case Parameter.SINGLE_RUN:
+                case Parameter.SINGLE_RUN_FUNCTION:
+                case Parameter.SINGLETON:
+                case Parameter.SINGLETON_FUNCTION:
                     // "file:entry" of a procedure the AppServer starts itself, without parameters: a
                     // single-run one for each call, a singleton once a session, kept under its signature
                     string file = call.Procedure.Substring(0, call.Procedure.LastIndexOf(':'));
                     call.Procedure = call.Procedure.Substring(file.Length + 1);
-                    if (call.Mode < SINGLETON || !procs.TryGetValue(call.ProcId, out proc))
+                    if (call.Mode < Parameter.SINGLETON || !procs.TryGetValue(call.ProcId, out proc))
                     {
                         proc = Start(new Call { Procedure = file, Session = this });
-                        if (call.Mode >= SINGLETON)
+                        if (call.Mode >= Parameter.SINGLETON)
                             procs[call.ProcId] = proc;
                     }
                     break;
                 default:
                     proc = Start(call);
-                    if (call.Mode == PERSISTENT)
+                    if (call.Mode == Parameter.PERSISTENT)
                         procs[call.NewProcId = ++lastProcId] = proc;
                     return;
             }
