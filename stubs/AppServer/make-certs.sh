@@ -5,6 +5,7 @@
 # the server certificates as PKCS#12 files without password, in the folder given (default: .).
 # A client trusts the root with Mono's `cert-sync --user ca.crt`.
 set -e
+mkdir -p "${1:-.}"
 cd "${1:-.}"
 openssl req -x509 -newkey rsa:2048 -nodes -keyout ca.key -out ca.crt -days 2 -subj "/CN=AppServer stand-in test CA" 2>/dev/null
 for host in localhost otherhost; do
