@@ -8,7 +8,7 @@ namespace Progress.Common.EhnLog
     /// The application logger behind the Tracer (and the UBroker Logger): log lines
     /// with the OpenEdge header (time, process, thread, severity, component, entry
     /// type) go through a LogHandler that formats them with a Formatter and writes
-    /// them with a LogWriter, to a log file or to the display (standard output).
+    /// them with a LogWriter, to a log file or to the display (standard error).
     /// Every entry type is on; the logging level selects what is logged: an entry
     /// of a severity above it is dropped.
     /// </summary>
@@ -32,7 +32,7 @@ namespace Progress.Common.EhnLog
 
         /// <summary>A logger that writes to the display.</summary>
         public AppLogger(int loggingLevel, string logEntryTypes, string execEnvId, string subsystemId)
-            : this(new LogFileWriter(Console.Out), loggingLevel, logEntryTypes, execEnvId, subsystemId)
+            : this(new LogFileWriter(Console.Error), loggingLevel, logEntryTypes, execEnvId, subsystemId)
         {
         }
 
