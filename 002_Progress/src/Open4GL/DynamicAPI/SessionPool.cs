@@ -197,7 +197,7 @@ namespace Progress.Open4GL.DynamicAPI
 				                                srvURL.Port,
                                                 SERVERTYPE_APPSERVER,
                                                 minPort, maxPort,
-				                         	    retryInterval, retryCount);
+				                         	    retryCount, retryInterval);
 			} catch(ConnectException nse) {
                 if (Enclosing_Instance.ifLoggingSessionPool(SessionPool.LOG4GL_LEVEL_EXTENDED) &&
                     Enclosing_Instance.m_log.ifLogExtended(Enclosing_Instance.m_mgmtLogEntries,Enclosing_Instance.m_mgmtLogIndex))
