@@ -12,7 +12,8 @@ namespace OpenEdge.Tests.OpenClient
     // against the stand-in's data/*.p procedures.
     public class DataParameterTests : IClassFixture<AppServerFixture>
     {
-        private const int IN = 1, OUT = 2, INOUT = 4;
+        private const int IN = Progress.Open4GL.DynamicAPI.ParameterSet.INPUT, OUT = Progress.Open4GL.DynamicAPI.ParameterSet.OUTPUT,
+            INOUT = Progress.Open4GL.DynamicAPI.ParameterSet.INPUT_OUTPUT;
         private readonly AppServerFixture server;
 
         public DataParameterTests(AppServerFixture server)

@@ -10,7 +10,8 @@ namespace OpenEdge.Tests.OpenClient
     // ABL conditions a procedure raises, against the stand-in's persist/accumulator.p and errors/raise.p.
     public class ProcedureTests : IClassFixture<AppServerFixture>
     {
-        private const int IN = 1, OUT = 2, INTEGER = 4;
+        private const int IN = Progress.Open4GL.DynamicAPI.ParameterSet.INPUT, OUT = Progress.Open4GL.DynamicAPI.ParameterSet.OUTPUT,
+            INTEGER = Parameter.PRO_INTEGER;
         private readonly AppServerFixture server;
 
         public ProcedureTests(AppServerFixture server)
