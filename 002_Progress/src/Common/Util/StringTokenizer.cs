@@ -33,10 +33,10 @@ namespace Progress.Common.Util{
           System.Console.WriteLine("origstr={0}",origstr);
           if (tokens == null && origstr!=null)
              {
-             tokens = origstr.Split(delmtrs);
+             tokens = origstr.Split(delmtrs, StringSplitOptions.RemoveEmptyEntries);
              NumTokens = tokens.Length;
              }
-          return NumTokens;
+          return NumTokens - curidx;
        }
 
        public String nextToken()
@@ -45,7 +45,7 @@ namespace Progress.Common.Util{
           {
              if (origstr!=null)
              {
-                tokens = origstr.Split(delmtrs);
+                tokens = origstr.Split(delmtrs, StringSplitOptions.RemoveEmptyEntries);
                 NumTokens = tokens.Length;
              }
              else
