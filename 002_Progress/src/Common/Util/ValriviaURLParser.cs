@@ -277,7 +277,9 @@ namespace Progress.Common.Util
 			set {
 				StringBuilder tmpStrBld = new StringBuilder();
 				if ((m_scheme.ToUpper().Equals(m_validSchemes[0].ToUpper())) ||
-					(m_scheme.ToUpper().Equals(m_validSchemes[1].ToUpper())))
+					(m_scheme.ToUpper().Equals(m_validSchemes[1].ToUpper())) ||
+					(m_scheme.ToUpper().Equals(m_validSchemes[4].ToUpper())) ||
+					(m_scheme.ToUpper().Equals(m_validSchemes[5].ToUpper())))
 				{
 					m_path = "/";
 					if ((value != null) && (value.Length > 0))
