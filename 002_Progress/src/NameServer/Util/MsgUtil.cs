@@ -126,7 +126,7 @@ namespace Progress.NameServer.Util
 			dataOut.Position = 0L;
 			dataStreamOut.Write(rqExt);
 			byte[] tmp = dataOut.ToArray();
-			Array.Copy(tmp, 0, msg, rqExtIndex, tmp.Length);
+			Array.Copy(tmp, 0, msg, rqExtIndex, rspIndex - rqExtIndex);
 		}
 
 		/// <summary>  Read the message header from the input stream
