@@ -151,7 +151,7 @@ namespace Progress.Open4GL.DynamicAPI
     public DataRelationMetaData(System.String linkname, int parentIx, int childIx,
                                 int numPairs, System.String pairsList,
                                 int flag, System.String extendedProperties)
-      : this(childIx, parentIx, 0, numPairs, pairsList, linkname, null)
+      : this(childIx, parentIx, flag, numPairs, pairsList, linkname, extendedProperties)
     {
     }
 
