@@ -133,7 +133,7 @@ namespace Progress.Open4GL.DynamicAPI
                 int sqlType;
                 int proType;
                 int column = 1;
-                while (column < numCols)
+                while (column <= numCols)
                 {
                     sqlType = mdata.getSQLColumnType(column);
                     switch (sqlType)
@@ -361,6 +361,7 @@ namespace Progress.Open4GL.DynamicAPI
                 newdtmd.fields[j] = tempdtmd.fields[j];
             }
             newdtmd.numColumns = tempdtmd.numColumns;
+            newdtmd.nameTable = tempdtmd.nameTable;
             return newdtmd;
         }
          
