@@ -85,7 +85,7 @@ public class ExternalHashtable :  Externalizable
 	
 	public  virtual System.Collections.IEnumerator elements()
 	{
-		return (IEnumerator) hashtable.GetEnumerator();
+		return hashtable.Values.GetEnumerator();
 	}
 	
 	public  virtual System.Object remove(System.Object key)
