@@ -1126,6 +1126,7 @@ public class O4GLDataTable
             catch (ProDataException)
             {
                 // close all exceptions
+                anchor = null;
             }
         }
         if (session != null)
@@ -1152,6 +1153,7 @@ public class O4GLDataTable
             catch (ProDataException)
             {
                 // close all exceptions
+                cur = null;
             }
         }
         if (session != null)
@@ -1535,11 +1537,11 @@ public class O4GLDataTable
     }
     public virtual long getLong(int field, int indx)
     {
-        return GetInt64(schema.fieldToColumn(field, indx) - 1);
+        return GetInt64(schema.fieldToColumn(field, indx));
     }
     public virtual int getInt(int field, int indx)
     {
-        return GetInt32(schema.fieldToColumn(field, indx) - 1);
+        return GetInt32(schema.fieldToColumn(field, indx));
     }
     public virtual decimal getDecimal(int field, int indx, int scale)
     {
@@ -1547,7 +1549,7 @@ public class O4GLDataTable
     }
     public virtual System.DateTime getDate(int field, int indx)
     {
-        return GetDateTime(schema.fieldToColumn(field, indx) - 1);
+        return GetDateTime(schema.fieldToColumn(field, indx));
     }
     public virtual System.Globalization.GregorianCalendar getGregorianCalendar(int field, int indx)
     {
@@ -1556,7 +1558,7 @@ public class O4GLDataTable
 
     public virtual System.Object getObject(int field, int indx)
     {
-        return getValue(schema.fieldToColumn(field, indx) - 1);
+        return getValue(schema.fieldToColumn(field, indx));
     }
     public virtual System.Byte[] getBytes(System.String field, int indx)
     {
@@ -1564,11 +1566,11 @@ public class O4GLDataTable
     }
     public virtual long getLong(System.String field, int indx)
     {
-        return GetInt64(schema.fieldToColumn(field, indx) - 1);
+        return GetInt64(schema.fieldToColumn(field, indx));
     }
     public virtual int getInt(System.String field, int indx)
     {
-        return GetInt32(schema.fieldToColumn(field, indx) - 1);
+        return GetInt32(schema.fieldToColumn(field, indx));
     }
     public virtual decimal getDecimal(System.String field, int indx, int scale)
     {
@@ -1576,7 +1578,7 @@ public class O4GLDataTable
     }
     public virtual System.DateTime getDate(System.String field, int indx)
     {
-        return GetDateTime(schema.fieldToColumn(field, indx) - 1);
+        return GetDateTime(schema.fieldToColumn(field, indx));
     }
     public virtual System.Globalization.GregorianCalendar getGregorianCalendar(System.String field, int indx)
     {
@@ -1584,7 +1586,7 @@ public class O4GLDataTable
     }
     public virtual System.Object getObject(System.String field, int indx)
     {
-        return getValue(schema.fieldToColumn(field, indx) - 1);
+        return getValue(schema.fieldToColumn(field, indx));
     }
     // didn't make sense to make this virtual as the other in the series, because this version
     // takes a column name rather than a field name.
@@ -1594,11 +1596,11 @@ public class O4GLDataTable
     }
     public long getLong(System.String field)
     {
-        return GetInt64(schema.fieldToColumn(field)-1);
+        return GetInt64(schema.fieldToColumn(field));
     }
     public int getInt(System.String field)
     {
-        return GetInt32(schema.fieldToColumn(field)-1);
+        return GetInt32(schema.fieldToColumn(field));
     }
     public decimal getDecimal(System.String field, int scale)
     {
@@ -1606,7 +1608,7 @@ public class O4GLDataTable
     }
     public System.DateTime getDate(System.String field)
     {
-        return GetDateTime(schema.fieldToColumn(field)-1);
+        return GetDateTime(schema.fieldToColumn(field));
     }
     /// <summary>overloaded getDate(int) so that getDate(int,int) and getDate(int) call</summary>
 
@@ -1620,7 +1622,7 @@ public class O4GLDataTable
     }
     public System.Object getObject(System.String field)
     {
-        return getValue(schema.fieldToColumn(field)-1);
+        return getValue(schema.fieldToColumn(field));
     }
 
     private byte[] getBytes0(int pos)
