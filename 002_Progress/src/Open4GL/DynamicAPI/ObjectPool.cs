@@ -328,7 +328,7 @@ namespace Progress.Open4GL.DynamicAPI
 				long before = (DateTime.Now.Ticks - 621355968000000000L) / 10000;
 				while (holder.isEmpty()) {
 					try {
-						System.Threading.Monitor.Wait(holder, TimeSpan.FromMilliseconds(wait));
+						System.Threading.Monitor.Wait(holder, (int) Math.Min(wait, int.MaxValue));
 					} catch (System.Exception) {
 					}
 					
