@@ -608,7 +608,7 @@ namespace Progress.Open4GL.DynamicAPI
                         throw new MetaDataException(
                             JCMsg.jcMSG038, new object[] { msg });
                     }
-                    if (mdi.InOut != parameterInOut)
+                    if (mdi.InOut != searchinout)
                     {
                         string msg =
                             "Mismatch In/Out mode for parameter number "
@@ -664,7 +664,7 @@ namespace Progress.Open4GL.DynamicAPI
                         throw new MetaDataException(
                             JCMsg.jcMSG038, new object[] { msg });
                     }
-                    if (mdi.InOut != parameterInOut)
+                    if (mdi.InOut != searchinout)
                     {
                         string msg =
                             "Mismatch In/Out mode for parameter number "
@@ -703,6 +703,7 @@ namespace Progress.Open4GL.DynamicAPI
         internal void addDataTableSchema(DataTableMetaDataIndicator i)
         {
             schemas.Add(i);
+            numElements++;
         }
 
         /// <summary>
@@ -1042,6 +1043,7 @@ namespace Progress.Open4GL.DynamicAPI
             catch (Exception ex)
             {
                 String msg = ex.Message;
+                throw;
             }
         }
 
@@ -1178,6 +1180,7 @@ namespace Progress.Open4GL.DynamicAPI
                 }
                 catch (ProDataException)
                 {
+                    anchor = null;
                     // ignore it - we're closing them to release state,
                     // not to use any data they have.
                 }
@@ -1200,6 +1203,7 @@ namespace Progress.Open4GL.DynamicAPI
                 }
                 catch (ProDataException)
                 {
+                    anchor = null;
                     // ignore it - we're closing them to release state,
                     // not to use any data they have.
                 }
