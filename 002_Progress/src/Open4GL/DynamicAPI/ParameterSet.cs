@@ -1831,6 +1831,11 @@ namespace Progress.Open4GL.DynamicAPI
             hasDataTableField = false;
             hasOutputDataTableField = false;
             hasInputDataTableField = false;
+            numOutputDataSets = 0;
+            numDataSets = 0;
+            hasDataSetField = false;
+            hasOutputDataSetField = false;
+            hasInputDataSetField = false;
             readHdr = false;
 
             for (int i = 0, max = NumParams; i < max; i++)
