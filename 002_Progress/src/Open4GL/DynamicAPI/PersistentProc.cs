@@ -293,7 +293,7 @@ namespace Progress.Open4GL.DynamicAPI
 		/// <param name="newProcId">The new procId object.</param>
 		public System.Int64 updateProcId(System.Int64 newProcId)
 		{
-			Int64 temp = (long) procId;
+			Int64 temp = (procId == null) ? 0L : (long) procId;
 			procId = newProcId;
 			return temp;
 		}
