@@ -77,6 +77,7 @@ namespace Progress.Open4GL.DynamicAPI
 				Console.Out.WriteLine("Output Memptr Parameter gets error: " + e.GetType().FullName);
 				throw e;
 			}
+			reader.readColumn(byteArray, 0, fieldLen);
 
             return new Memptr(byteArray);
 		}
@@ -85,12 +86,12 @@ namespace Progress.Open4GL.DynamicAPI
 		internal virtual System.String GetProLongChar()
 		{
 			int fieldLen = reader.ColumnLength;
-            char[] charArray = null;
+            byte[] charBytes = null;
 			string s = null;
 
 			try
 			{
-                charArray = new char[fieldLen];
+                charBytes = new byte[fieldLen];
 			}
 			catch (System.ApplicationException e)
 			{
@@ -98,7 +99,15 @@ namespace Progress.Open4GL.DynamicAPI
 				throw e;
 			}
 
-            s = new string(charArray);
+            reader.readColumn(charBytes, 0, fieldLen);
+            try
+            {
+                s = new string(System.Text.Encoding.UTF8.GetChars(charBytes, 0, fieldLen));
+            }
+            catch (System.Exception e)
+            {
+                throw new Open4GLError(66L, (object[]) null, e);
+            }
 			return s;
 		}
 
@@ -710,7 +719,15 @@ namespace Progress.Open4GL.DynamicAPI
                         string hour = initStr.Substring(11, 2);
                         String min = initStr.Substring(14, 2);
                         String sec = initStr.Substring(17, 2);
-                        String msec = initStr.Substring(20, 3);
+                        String msec = "000";
+                        int tzStart = 19;
+                        if (initStr.Length > 20 && initStr[19] == '.')
+                        {
+                            tzStart = 20;
+                            while (tzStart < initStr.Length && Char.IsDigit(initStr[tzStart]))
+                                tzStart++;
+                            msec = (initStr.Substring(20, tzStart - 20) + "000").Substring(0, 3);
+                        }
 
                         int h = Convert.ToInt32(hour);
                         int m = Convert.ToInt32(min);
@@ -721,9 +738,9 @@ namespace Progress.Open4GL.DynamicAPI
                             midDateTimeResult = new DateTime(yy, mm, dd, h, m, s, ms);
                         else
                         {
-                            String tzDirection = initStr.Substring(23, 1);
-                            String tzHour = initStr.Substring(24, 2);
-                            String tzMin = initStr.Substring(27, 2);
+                            String tzDirection = initStr.Substring(tzStart + 1, 1);
+                            String tzHour = initStr.Substring(tzStart + 2, 2);
+                            String tzMin = initStr.Substring(tzStart + 5, 2);
 
                             int tzh = Convert.ToInt32(tzHour);
                             int tzm = Convert.ToInt32(tzMin);
