@@ -40,6 +40,7 @@ namespace OpenEdge.Tests.OpenClient
                 object[] first = Info(app), second = Info(app);
                 Assert.Equal(sessionFree, first[1]);
                 Assert.Equal(first[0], second[0]);      // the pool's session runs both
+                Assert.Equal(1, app.SessionPool.maxBusy());      // one request at a time
             }
             finally
             {

@@ -460,6 +460,7 @@ namespace Progress.Open4GL.DynamicAPI
 				addSessionReference(session);
 				
 				session.PoolState = STATE_BUSY;
+				lock(this) { m_numBusy++; if (m_numBusy > m_maxBusy) m_maxBusy = m_numBusy; }
 			}
 			catch (ConnectException ce)
 			{
@@ -716,6 +717,8 @@ namespace Progress.Open4GL.DynamicAPI
         {
 			lock(this)
 			{
+				if (session.PoolState == STATE_BUSY)
+					m_numBusy--;
 				m_sessionList.Remove(session.SessionID);
 				Enclosing_Instance.m_brokerBySessionID.Remove(session.SessionID);
 			}
@@ -1315,6 +1318,9 @@ namespace Progress.Open4GL.DynamicAPI
 		  }
 		  if (session.PoolState == STATE_BUSY)
 		    m_numBusy--;
+		  BrokerSessionList bsl = (BrokerSessionList) m_brokerBySessionID[session.SessionID];
+		  if (bsl != null)
+		    bsl.makeObjectAvailable(obj);
 		  session.PoolState = STATE_AVAILABLE;
 		}
 
@@ -2130,9 +2136,9 @@ namespace Progress.Open4GL.DynamicAPI
 					{
 						sessionID = (string) sessionSet.Current;
 					
-						session = getFromSessionTable(sessionID);
+						session = (Session) ((BrokerSessionList) m_brokerBySessionID[sessionID]).findAvailableObject();
 						
-						if (session.PoolState == STATE_AVAILABLE)
+						if (session != null)
 						{
 							m_numBusy++;
                             if (m_numBusy > m_maxBusy) m_maxBusy = m_numBusy;
