@@ -66,8 +66,8 @@ namespace Progress.Open4GL.DynamicAPI
 
 						byte byte1 = (byte) stream.ReadByte();
 						byte byte2 = (byte) stream.ReadByte();
-						tag = stream.ReadByte();
-						if (tag == 1) // next marshaling level
+						int levelFlag = stream.ReadByte();
+						if (levelFlag == 1) // next marshaling level
 						{
 							byte1 = (byte) stream.ReadByte(); // ver low
 							m_marshalLevel = stream.ReadByte(); // ver hi
