@@ -168,6 +168,7 @@ namespace Progress.Open4GL.DynamicAPI
          m_execEnvID = componentID;
          m_subsystemID = subsystemID;
          m_dest = 2;
+         m_isTracing = true;
       }
 
       /// <summary> Convenience Method to write a message to the trace log  given the
