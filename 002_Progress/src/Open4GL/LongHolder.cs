@@ -10,7 +10,7 @@ namespace Progress.Open4GL
     {
       get
       {
-        return (long)Value;
+        return Value == null ? 0L : (long)Value;
       }
       set { Value = value; }
     }
