@@ -58,9 +58,9 @@ namespace Progress.Open4GL.Proxy
             throw new Open4GLException(NotAvailable, null);
 
         if (paramArray.MetaSchema == null)
-            this.runProcedure(procName, paramArray.ParamSet);
+            rqCtx = this.runProcedure(procName, paramArray.ParamSet);
         else
-            this.runProcedure(procName, paramArray.ParamSet, paramArray.MetaSchema);
+            rqCtx = this.runProcedure(procName, paramArray.ParamSet, paramArray.MetaSchema);
         if (rqCtx != null)
             rqCtx._release();
         if (paramArray.ParamSet.DataSetFillErrors > 0)
