@@ -881,7 +881,7 @@ public class ParamArray
 			m = 4;
 
 		m_params.setParameter(position+1,r,m,ParmType.TABLE,false,0,name);
-		AddSchema(metaData.MetaData,position+1,m,ParmType.TABLE);
+		AddSchema(metaData == null ? null : metaData.MetaData,position+1,m,ParmType.TABLE);
 	}
 			
 	/// <summary>
@@ -934,7 +934,7 @@ public class ParamArray
 		}
 
 		m_params.setParameter(position+1,ds,m,ParmType.DATASET,false,0,name);
-		AddSchema(metaData.MetaData,position+1,m,ParmType.DATASET);
+		AddSchema(metaData == null ? null : metaData.MetaData,position+1,m,ParmType.DATASET);
 	}
 	
 	/// <summary>
