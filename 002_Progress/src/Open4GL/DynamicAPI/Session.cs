@@ -124,9 +124,9 @@ namespace Progress.Open4GL.DynamicAPI
         }
 
         /// <summary>RUN PERSISTENT of an external procedure.</summary>
-        public PersistentProc runPersistentProcedure(string requestID, string procName, ParameterSet parms)
+        public PersistentProc runPersistentProcedure(string requestID, string procName, ParameterSet parms, MetaSchema schema)
         {
-            long procId = run(requestID, procName, Parameter.PERSISTENT, null, parms, null);
+            long procId = run(requestID, procName, Parameter.PERSISTENT, null, parms, schema);
             PersistentProc proc = new PersistentProc(procName, procId, this);
             lock (m_procs)
                 m_procs[procId] = proc;

@@ -291,7 +291,7 @@ public class Procedure : ProObject
             if (STATE_PERSISTENT == stateModel)
             {
                 persistProc =
-                    session.runPersistentProcedure(requestID, procName, _params);
+                    session.runPersistentProcedure(requestID, procName, _params, schema);
             }
             else
             {
