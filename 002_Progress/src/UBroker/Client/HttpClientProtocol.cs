@@ -133,7 +133,7 @@ namespace Progress.UBroker.Client
         public override void resolveConnectionInfo(SocketConnectionInfoEx connectInfo)
         {
             if ( ! connectInfo.Protocol.ToLower().Equals("http")
-              && ! connectInfo.Protocol.ToLower().Equals("http"))
+              && ! connectInfo.Protocol.ToLower().Equals("https"))
             {
                 throw new System.Exception("The URL's network protocol must be http");
             }
@@ -525,6 +525,7 @@ namespace Progress.UBroker.Client
                 {
                     ubResponse = (UBMessageResponse)iterator.Current;
                     responseLength = responseLength + ubResponse.getLength();
+                    bytesAvailable = responseLength;
                 }
             }
             catch (System.Exception e)
