@@ -38,7 +38,7 @@ namespace Progress.UBroker.Client
         {
         }
 
-        public ProSslClient(String hostname, int port) : base(hostname, port)
+        public ProSslClient(String hostname, int port) : base()
         {
             init(hostname, port, 200, null, false, false);
         }
@@ -168,6 +168,7 @@ namespace Progress.UBroker.Client
             catch (AuthenticationException e)
             {
                 Console.WriteLine("Exception: {0}", e.Message);
+                throw;
             }
         }
 
@@ -230,6 +231,7 @@ namespace Progress.UBroker.Client
             catch (AuthenticationException e)
             {
                 Console.WriteLine("Exception: {0}", e.Message);
+                throw;
             }
         }
 
@@ -391,9 +393,9 @@ namespace Progress.UBroker.Client
                 {
                     if (disposing)
                     {
-                        m_sslStream.Dispose();
+                        if (m_sslStream != null) m_sslStream.Dispose();
                         m_sslStream = null;
-                        GetStream().Close();
+                        if (m_baseStream != null) m_baseStream.Close();
                         this.Close();
                     }
                     // If disposing equals false, the method has been called by the
