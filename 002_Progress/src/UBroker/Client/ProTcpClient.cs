@@ -18,11 +18,8 @@ namespace Progress.UBroker.Client
         }
 
         public ProTcpClient(String hostname, int port, int conTimeOut, int keepaliveTime, int keepaliveInterval)
+            : this(hostname, port, conTimeOut, keepaliveTime, keepaliveInterval, AddressFamily.InterNetwork)
         {
-            if ((keepaliveTime > 0) && (keepaliveInterval > 0))
-            {
-                SetKeepAlive(base.Client, keepaliveTime, keepaliveInterval);
-            }
         }
 
         public ProTcpClient(String hostname, int port, int conTimeOut, int keepaliveTime, int keepaliveInterval,
