@@ -128,7 +128,7 @@ namespace Progress.UBroker.Client
 			{
 				try
 				{
-					for (; size > (m_bufEnd - m_bufStart) && m_bufEnd < BUFFER_SIZE; )
+					for (; size_transferred == 0 && m_bufEnd == m_bufStart && m_bufEnd < BUFFER_SIZE; )
 					{
 						n = m_Session.SslRead(m_buffer, m_bufEnd, BUFFER_SIZE - m_bufEnd);
 						if (n <= 0)
