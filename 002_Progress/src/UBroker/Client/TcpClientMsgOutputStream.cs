@@ -268,7 +268,7 @@ namespace Progress.UBroker.Client
             {
                 m_msgBufferSize = value;
                 byte[] newBuf = new byte[m_msgBufferSize];
-                if (newBuf != null) throw new Exception("Cannot extend the stream buffer");
+                if (newBuf == null) throw new Exception("Cannot extend the stream buffer");
                 if (0 < Length)
                     System.Array.Copy(buf, 0, newBuf, 0, (int)Length - 1);
                 buf = newBuf;
