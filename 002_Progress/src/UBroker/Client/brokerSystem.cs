@@ -1895,6 +1895,7 @@ namespace Progress.UBroker.Client
 					catch(System.IO.IOException ioe)
 					{
 						log.LogMsgln(log_dest, 3, true, "Interrupted XID readMsg() IO Exception: " + ioe.Message);	// cvs 76.5
+						throw ioe;
 					}
 				}
 				
