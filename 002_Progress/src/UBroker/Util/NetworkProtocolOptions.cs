@@ -149,7 +149,9 @@ namespace Progress.UBroker.Util
 			if (propName != null && propName.Length>0)
 			{
                 Object val;
-                Object obj = properties_.GetValue(propName,typeof(string));
+                Object obj;
+                try { obj = properties_.GetValue(propName,typeof(string)); }
+                catch (InvalidOperationException) { obj = null; }
 				if (obj != null)
 				{
 					val = obj.ToString();
@@ -171,7 +173,9 @@ namespace Progress.UBroker.Util
 			if (propName != null && propName.Length>0)
 			{
                 Object val;
-                Object obj = properties_.GetValue(propName,typeof(string));
+                Object obj;
+                try { obj = properties_.GetValue(propName,typeof(string)); }
+                catch (InvalidOperationException) { obj = null; }
 				if (obj != null)
 				{
 					val = obj.ToString();
@@ -193,7 +197,9 @@ namespace Progress.UBroker.Util
 			if (propName != null && propName.Length>0)
 			{
                 Object val;
-                Object obj = properties_.GetValue(propName,typeof(string));
+                Object obj;
+                try { obj = properties_.GetValue(propName,typeof(string)); }
+                catch (InvalidOperationException) { obj = null; }
 				if (obj != null)
 				{
 					val = obj.ToString();
@@ -215,7 +221,9 @@ namespace Progress.UBroker.Util
 			if (propName != null && propName.Length>0)
 			{
                 Object val;
-                Object obj = properties_.GetValue(propName,typeof(string));
+                Object obj;
+                try { obj = properties_.GetValue(propName,typeof(string)); }
+                catch (InvalidOperationException) { obj = null; }
 				if (obj != null)
 				{
 					val = obj;
