@@ -124,7 +124,7 @@ namespace Progress.UBroker.Util
         public SocketConnectionInfo(System.String url)
         {
             Uri tmpUri = new Uri(url);
-            protocol = DEF_PROTOCOL;
+            protocol = tmpUri.Scheme;
             host = tmpUri.Host;
 			if (host.Length == 0)
 				host = DEF_HOST;
@@ -144,7 +144,7 @@ namespace Progress.UBroker.Util
         public SocketConnectionInfo(System.String url, int defPort)
         {
             Uri tmpUri = new Uri(url);
-            protocol = DEF_PROTOCOL;
+            protocol = tmpUri.Scheme;
             host = tmpUri.Host;
 			if (host.Length == 0)
 				host = DEF_HOST;
