@@ -402,7 +402,7 @@ namespace Progress.UBroker.Util
 		public virtual byte get4GLErrCode()
 		{
 			byte[] b = Msgbuf;
-			return b[OFST_4GL_ERROR_CODE];
+			return (byte) getNetShort(b, OFST_4GL_ERROR_CODE);
 		}
 
 		/// <summary>Sets the 4GL error code specific to the application server.</summary>
