@@ -37,7 +37,7 @@ namespace Progress.UBroker.Util
 		public const int REGMODE_HOSTNAME = 2;
 
 		public static int[] INT_SERVER_MODES = new int[]{SERVERMODE_STATELESS, SERVERMODE_STATE_AWARE, SERVERMODE_STATE_RESET, SERVERMODE_STATE_FREE};
-		public static String[] STRING_SERVER_MODES = new String[]{"Stateless", "State-aware", "State-reset"};
+		public static String[] STRING_SERVER_MODES = new String[]{"Stateless", "State-aware", "State-reset", "State-free"};
 		public static int[] INT_SERVER_TYPES = new int[]{SERVERTYPE_APPSERVER, SERVERTYPE_WEBSPEED, SERVERTYPE_DATASERVER_OD, SERVERTYPE_DATASERVER_OR, SERVERTYPE_ADAPTER};
 		public static String[] STRING_SERVER_TYPES = new String[]{"AS", "WS", "OD", "OR", "AD"};
 
