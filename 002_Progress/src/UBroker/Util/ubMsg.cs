@@ -677,7 +677,7 @@ namespace Progress.UBroker.Util
             ubmsghdr[OFST_UBTYPE] = type;
             ubmsghdr[OFST_UBSRC] = src;
             setNetInt(ubmsghdr, OFST_UBRQ, rq);
-            setNetInt(ubmsghdr, OFST_UBRQEXT, rqExt);
+            setubRqExt(rqExt);
             setNetInt(ubmsghdr, OFST_UBRSP, rsp);
             setNetInt(ubmsghdr, OFST_UBRSPEXT, rspExt);
         }
