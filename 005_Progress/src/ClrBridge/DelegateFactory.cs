@@ -268,8 +268,8 @@ namespace Progress.ClrBridge
       SubscriberListEntry returnVal = null;
       foreach(SubscriberListEntry subscriberListEntry in _subscriberList)
       {
-        if (subscriberListEntry.Delgt != null)
-          targetObject = subscriberListEntry.Delgt.Target;
+        Delegate entryDelegate = subscriberListEntry.Delgt;
+        targetObject = (entryDelegate != null) ? entryDelegate.Target : null;
 
         if ((targetObject != null) && (receiverType.Equals(targetObject.GetType())))
         {
@@ -353,12 +353,12 @@ namespace Progress.ClrBridge
       SubscriberListEntry returnVal = null;
       foreach(SubscriberListEntry subscriberListEntry in _subscriberList)
       {
-        if (subscriberListEntry.Delgt != null)
-          targetObject = subscriberListEntry.Delgt.Target;
+        Delegate entryDelegate = subscriberListEntry.Delgt;
+        targetObject = (entryDelegate != null) ? entryDelegate.Target : null;
         
         if ((targetObject != null) && (receiverType.Equals(targetObject.GetType())))
         {
-          if ((subscriberListEntry.EventSource == null) && (subscriberListEntry.sourceTypeName.Equals(sourceTypeName)))
+          if ((subscriberListEntry.EventSource == null) && string.Equals(subscriberListEntry.sourceTypeName, sourceTypeName))
           {
           handleVal = (ulong)receiverType.InvokeMember("handle", 
             BindingFlags.DeclaredOnly|
@@ -382,8 +382,20 @@ namespace Progress.ClrBridge
               null);
             if (methodVal.Equals(procedureName, StringComparison.OrdinalIgnoreCase))
             {
-              returnVal = subscriberListEntry;
-              break;
+              int rncoddIdxVal = (int)receiverType.InvokeMember("rncoddIdx", 
+                BindingFlags.DeclaredOnly|
+                BindingFlags.Instance|
+                BindingFlags.Public|
+                BindingFlags.NonPublic|
+                BindingFlags.GetField,
+                null,
+                targetObject,
+                null);
+              if (rncoddIdx == rncoddIdxVal)
+              {
+                returnVal = subscriberListEntry;
+                break;
+              }
             }
           }
         }
@@ -436,11 +448,10 @@ namespace Progress.ClrBridge
             removeEntryList.AddLast(entry);
           }
         }
-      }
-
-      foreach(SubscriberListEntry entry in removeEntryList)
-      {
-        _subscriberList.Remove(entry);
+        foreach(SubscriberListEntry entry in removeEntryList)
+        {
+          _subscriberList.Remove(entry);
+        }
       }
     }
 
