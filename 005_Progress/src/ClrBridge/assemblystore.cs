@@ -296,7 +296,16 @@ namespace Progress.ClrBridge
                 {
                     if (_assembliesdirty)
                     {
-                        Load();
+                        try
+                        {
+                            Load();
+                        }
+                        catch (XmlException)
+                        {
+                        }
+                        catch (IOException)
+                        {
+                        }
                         try
                         {
                             LockCookie wr = _assemblieslock.UpgradeToWriterLock(1 * 1000);
