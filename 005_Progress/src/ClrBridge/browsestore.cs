@@ -177,6 +177,8 @@ namespace Progress.ClrBridge
             // so it picks up the new path.
             //
             UnloadAppDomain(appDomainData1);
+            appDomainData1.bUseAppDomain = false;
+            appDomainData1.bInit = false;
         }
 
         /// <summary>
