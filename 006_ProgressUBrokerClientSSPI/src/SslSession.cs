@@ -219,8 +219,11 @@ namespace Progress.UBroker.Client.SSPI {
     
             // See if the name fed to us matches the CN= in certificate
             sCNName = m_serverCertificate.GetName();
-            nStart = sCNName.IndexOf("CN=") + 3;
-            nSize = sCNName.IndexOf(' ', nStart);
+            nStart = sCNName.IndexOf("CN=");
+            if (nStart < 0)
+                return -2146893022;    // SEC_E_WRONG_PRINCIPAL
+            nStart += 3;
+            nSize = sCNName.IndexOf(',', nStart);
             if (nSize > nStart)
                 nSize = nSize - nStart;
             else
