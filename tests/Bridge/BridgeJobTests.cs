@@ -16,7 +16,7 @@ using Xunit;
 
 namespace OpenEdge.Tests.Bridge
 {
-    // Jobs 11 to 21: the bridge (005) as the ABL runtime (AblRuntime) drives it.
+    // The bridge (005) as the ABL runtime (AblRuntime) drives it.
     [Collection("Bridge")]
     public class BridgeJobTests
     {

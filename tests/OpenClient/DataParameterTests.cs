@@ -8,7 +8,7 @@ using Xunit;
 
 namespace OpenEdge.Tests.OpenClient
 {
-    // Jobs 3, 4 and 5: OpenAppObject.RunProc with scalar, temp-table and ProDataSet parameters,
+    // OpenAppObject.RunProc with scalar, temp-table and ProDataSet parameters,
     // against the stand-in's data/*.p procedures.
     public class DataParameterTests : IClassFixture<AppServerFixture>
     {

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace OpenEdge.Tests.OpenClient
 {
-    // Jobs 6 and 7: persistent procedures (CreatePO, internal procedures, functions, release) and the
+    // Persistent procedures (CreatePO, internal procedures, functions, release) and the
     // ABL conditions a procedure raises, against the stand-in's persist/accumulator.p and errors/raise.p.
     public class ProcedureTests : IClassFixture<AppServerFixture>
     {

@@ -73,7 +73,7 @@ namespace OpenEdge.Tests.OpenClient
         }
     }
 
-    // Job 2 (the rest): the selnorix proxy over http:// and https:// through the AIA, and over SSL
+    // The selnorix proxy over http:// and https:// through the AIA, and over SSL
     // by AppServerDCS:// and AppServerS:// (through the NameServer).
     public class SecureAndHttpTests : IClassFixture<SecureAppServerFixture>
     {

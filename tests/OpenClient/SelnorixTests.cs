@@ -60,7 +60,7 @@ namespace OpenEdge.Tests.OpenClient
         }
     }
 
-    // Job 1 (and 2 in part): the selnorix proxy runs pat/p-getcaritapatient.p on the stand-in,
+    // The selnorix proxy runs pat/p-getcaritapatient.p on the stand-in,
     // directly and through its NameServer.
     public class SelnorixTests : IClassFixture<AppServerFixture>
     {

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace OpenEdge.Tests.OpenClient
 {
-    // Job 8: session-managed and session-free connections (Connection.SessionModel, SessionPool) and
+    // Session-managed and session-free connections (Connection.SessionModel, SessionPool) and
     // sub-AppObjects, against the stand-in's session/connection.p (the connection's ID, whether it was
     // opened session-free, its persistent procedures).
     public class SessionTests : IClassFixture<AppServerFixture>
@@ -115,7 +115,7 @@ namespace OpenEdge.Tests.OpenClient
         }
     }
 
-    // Job 9: tracing to a file through RunTimeProperties (global: the test assembly runs one class at a time).
+    // Tracing to a file through RunTimeProperties (global: the test assembly runs one class at a time).
     public class TracingTests : IClassFixture<AppServerFixture>
     {
         private readonly AppServerFixture server;

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace OpenEdge.Tests.PathFinder
 {
-    // Job 10: PathFinder prints the csc.exe and xsd.exe folders of the stand-in .NET Framework
+    // PathFinder prints the csc.exe and xsd.exe folders of the stand-in .NET Framework
     // install that stubs/netfx-registry.sh writes into a private Mono registry.
     public class PathFinderTests
     {
