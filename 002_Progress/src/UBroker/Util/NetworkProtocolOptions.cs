@@ -137,6 +137,13 @@ namespace Progress.UBroker.Util
 		}
 
         
+        /** Returns the property, or null where the settings have no such key. */
+		private static Object getValue(AppSettingsReader properties, System.String propName)
+		{
+			try { return properties.GetValue(propName,typeof(string)); }
+			catch (InvalidOperationException) { return null; }
+		}
+
         /**
          * Tries to convert a properties to a String it it exists, returns the
          * default otherwise.
@@ -149,9 +156,7 @@ namespace Progress.UBroker.Util
 			if (propName != null && propName.Length>0)
 			{
                 Object val;
-                Object obj;
-                try { obj = properties_.GetValue(propName,typeof(string)); }
-                catch (InvalidOperationException) { obj = null; }
+                Object obj = getValue(properties_, propName);
 				if (obj != null)
 				{
 					val = obj.ToString();
@@ -173,9 +178,7 @@ namespace Progress.UBroker.Util
 			if (propName != null && propName.Length>0)
 			{
                 Object val;
-                Object obj;
-                try { obj = properties_.GetValue(propName,typeof(string)); }
-                catch (InvalidOperationException) { obj = null; }
+                Object obj = getValue(properties_, propName);
 				if (obj != null)
 				{
 					val = obj.ToString();
@@ -197,9 +200,7 @@ namespace Progress.UBroker.Util
 			if (propName != null && propName.Length>0)
 			{
                 Object val;
-                Object obj;
-                try { obj = properties_.GetValue(propName,typeof(string)); }
-                catch (InvalidOperationException) { obj = null; }
+                Object obj = getValue(properties_, propName);
 				if (obj != null)
 				{
 					val = obj.ToString();
@@ -221,9 +222,7 @@ namespace Progress.UBroker.Util
 			if (propName != null && propName.Length>0)
 			{
                 Object val;
-                Object obj;
-                try { obj = properties_.GetValue(propName,typeof(string)); }
-                catch (InvalidOperationException) { obj = null; }
+                Object obj = getValue(properties_, propName);
 				if (obj != null)
 				{
 					val = obj;
