@@ -273,11 +273,8 @@ namespace Progress.UBroker.Client
             else
             {
                 if (isDefaultCert(certificate)) //PCT 1 Server Cert
-                {
                     m_isDefaultCert = true;
-                    valid = true;
-                }
-                else if (sslPolicyErrors == SslPolicyErrors.RemoteCertificateNameMismatch)
+                if (sslPolicyErrors == SslPolicyErrors.RemoteCertificateNameMismatch)
                 {
                     if (m_noHostVerify) //for dynamic noHostVerify property
                     {
