@@ -18,29 +18,6 @@ namespace Progress.UBroker.Client.SSPI {
         bool m_disposed;
         bool m_noHostVerify;
         bool m_noSessionReuse;
-        static byte[] THUMNBPRINT = { 
-                                                83,
-                                                233,
-                                                25,
-                                                242,
-                                                94,
-                                                68,
-                                                155,
-                                                97,
-                                                161,
-                                                215,
-                                                103,
-                                                17,
-                                                218,
-                                                104,
-                                                219,
-                                                65,
-                                                243,
-                                                167,
-                                                186,
-                                                212
-                                            };
-        const int THUMBLEN = 20;
         unsafe _SecPkgContext_StreamSizes* m_msgSizes;
         unsafe _SecPkgContext_ConnectionInfo* m_connInfo;
         X509Certificate m_serverCertificate;
@@ -200,23 +177,10 @@ namespace Progress.UBroker.Client.SSPI {
             if (m_serverCertificate == null)
                 throw new SslProcessingException("No Server Certificate", 0);
 
-            int i;
             int nStart;
             int nSize;
             String sCNName;
 
-            byte[] thumbPrint = m_serverCertificate.GetCertHash();
-            if (thumbPrint.Length == THUMBLEN) {
-                // Check 20 hard-coded byte values
-                for (i = 0; i < THUMBLEN; i++) {
-                    if (thumbPrint[i] != THUMNBPRINT[i])
-                        // Not a match...
-                        break;
-                }
-                if (i == THUMBLEN)
-                    return hresult;
-            }
-    
             // See if the name fed to us matches the CN= in certificate
             sCNName = m_serverCertificate.GetName();
             nStart = sCNName.IndexOf("CN=");
