@@ -169,6 +169,13 @@ namespace Progress.Open4GL.DynamicAPI
                 return nextBroker;
 			}
 		}
+        public virtual void refresh()
+        {
+			lock (this)
+			{
+				m_brokerInfo = nsLookupService(m_serviceName);
+			}
+		}
         public virtual void removeBroker(NameServerClient.Broker broker)
         {
 			lock (this)
@@ -1943,6 +1950,8 @@ namespace Progress.Open4GL.DynamicAPI
 				catch (NoAvailableSessionsException nase)
 				{
 				   PickList pl = fRefresh ? new PickList(this, m_url) : pickList;
+				   if (fRefresh)
+				       pl.refresh();
 
 				   if ((pl==null) || 
 				       (pl.isEmpty()))
