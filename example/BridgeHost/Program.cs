@@ -57,7 +57,7 @@ namespace BridgeHost
             return File.Exists(path) ? path : null;
         }
 
-        public void HandleSocketEvent(int msg, int queueElemAddr)
+        public void HandleSocketEvent(int msg, long queueElemAddr)
         {
             Console.WriteLine("   HandleSocketEvent(0x{0:X}, {1})", msg, queueElemAddr);
         }

@@ -46,7 +46,7 @@ namespace OpenEdge.Tests.Bridge
             return Field();
         }
         public string FindOnPropath(string fileName) { return Propath(fileName); }
-        public void HandleSocketEvent(int msg, int queueElemAddr) { Calls.Add(new object[] { msg, queueElemAddr }); }
+        public void HandleSocketEvent(int msg, long queueElemAddr) { Calls.Add(new object[] { msg, queueElemAddr }); }
 
         // The runtime posts its messages to a ProWindow: XplatUI under Mono.
         public static void Post(IntPtr hwnd, int msg, IntPtr wParam)

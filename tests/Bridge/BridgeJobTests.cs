@@ -182,9 +182,10 @@ namespace OpenEdge.Tests.Bridge
             var window = new ProWindow(avm);
             window.CreateHandle(new CreateParams { Caption = "" });
             AblRuntime.Post(window.Handle, 0x3402, new IntPtr(16));   // PROM_SOCKET_RECEIVE
+            AblRuntime.Post(window.Handle, 0x3420, new IntPtr(0x100000010L));   // PROM_DEBUGGER_RESPONSE, an element above 4 GB
             AblRuntime.Post(window.Handle, 0x0400, new IntPtr(1));    // WM_USER: not the runtime's
             Application.DoEvents();
-            Assert.Equal(new object[] { 0x3402, 16 }, avm.Calls.Single());
+            Assert.Equal(new[] { new object[] { 0x3402, 16L }, new object[] { 0x3420, 0x100000010L } }, avm.Calls);
         }
 
         [Fact] // 21

@@ -20,6 +20,6 @@ namespace Progress.ClrBridge
         string FindOnPropath(string fileName);
 
         /* socket, async-response and debugger messages (ProWindow) */
-        void HandleSocketEvent(int msg, int queueElemAddr);
+        void HandleSocketEvent(int msg, long queueElemAddr);
     }
 }

@@ -42,7 +42,7 @@ namespace Progress.ClrBridge
                 case PROM_DEBUGGER_PINGED:
                     {
                         int intMsg = msg.Msg;
-                        int intQueueElemAddr = (int)msg.WParam;
+                        long intQueueElemAddr = (long)msg.WParam;
                         brgClrToPro.HandleSocketEvent(intMsg, intQueueElemAddr);
                     }
                     break;
