@@ -1085,7 +1085,7 @@ public class O4GLDataTable
         {
             
             case 2: // DATE
-                return (System.DateTime)getDate0(pos, GET_SQL_DATE);
+                return (System.DateTime)(getDate0(pos, GET_SQL_DATE) ?? System.DateTime.MinValue);
             
             default:
                 break;
