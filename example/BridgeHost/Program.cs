@@ -148,8 +148,8 @@ namespace BridgeHost
             allowEdit["Order"] = false;
             var count = Make<ChildrenCount>(new[] { orders, invoices }, handles);
             orders.Position = 2;
-            Console.WriteLine("21 data: Order AllowEdit {0}; Order rows {1}; ttInvoice rows {2}; Order input Num {3}", orders.AllowEdit,
-                              count[handles[1]], count["ttInvoice"], Make<ChildrenInputValue>(sources, handles)["Order"]["Num"]);
+            Console.WriteLine("21 data: Order AllowEdit {0}; Order rows {1}; Invoice rows {2}; Order input Num {3}", orders.AllowEdit,
+                              count[handles[1]], count["Invoice"], Make<ChildrenInputValue>(sources, handles)["Order"]["Num"]);
             try {
                 allowEdit["Shipment"] = true;
             } catch (IndexOutOfRangeException e) {

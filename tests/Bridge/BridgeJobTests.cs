@@ -203,7 +203,7 @@ namespace OpenEdge.Tests.Bridge
 
             var count = AblRuntime.Make<ChildrenCount>(new[] { orders, invoices }, handles);
             Assert.Equal(3, count[handles[1]]);
-            Assert.Equal(1, count["ttInvoice"]);
+            Assert.Equal(1, count["Invoice"]);
 
             orders.Position = 2;
             InputValue input = AblRuntime.Make<ChildrenInputValue>(sources, handles)[handles[1]];

@@ -25,7 +25,7 @@ namespace Progress.Data
                     {
                         if (ds == null)
                             continue;
-                        if(bufName.Equals(ds._tableName))
+                        if(bufName.Equals(ds._bufferName))
                         {
                             count = ds.Count;
                             break;
