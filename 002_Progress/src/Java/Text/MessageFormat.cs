@@ -12,7 +12,7 @@ namespace Progress.Java.Text
         {
             if (arguments == null)
                 return pattern;
-            return string.Format(pattern, arguments);
+            return string.Format(pattern.Replace("''", "'"), arguments);    // '' is a quote in a Java pattern
         }
 
         public Progress.Java.Lang.StringBuffer format(object source, System.Text.StringBuilder result, Progress.Java.Text.FieldPosition ignore)
