@@ -3,11 +3,12 @@
 # is kept): a root CA (ca.crt), a server certificate for localhost signed by it (localhost.pfx)
 # and one for another host name (otherhost.pfx, which a client checking the host name refuses),
 # the server certificates as PKCS#12 files without password, in the folder given (default: .).
-# A client trusts the root with Mono's `cert-sync --user ca.crt`.
+# A client trusts the root with Mono's `cert-sync --user ca.crt`. Each root has a subject of its own:
+# cert-sync keeps one root per subject, so a second root of the same name would untrust both.
 set -e
 mkdir -p "${1:-.}"
 cd "${1:-.}"
-openssl req -x509 -newkey rsa:2048 -nodes -keyout ca.key -out ca.crt -days 2 -subj "/CN=AppServer stand-in test CA" 2>/dev/null
+openssl req -x509 -newkey rsa:2048 -nodes -keyout ca.key -out ca.crt -days 2 -subj "/CN=AppServer stand-in test CA $(date +%s%N)" 2>/dev/null
 for host in localhost otherhost; do
     openssl req -newkey rsa:2048 -nodes -keyout $host.key -out $host.csr -subj "/CN=$host" 2>/dev/null
     echo "subjectAltName=DNS:$host" > $host.ext
