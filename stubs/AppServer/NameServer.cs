@@ -1,7 +1,7 @@
 // Stand-in for the Progress NameServer, which can't be had here. Answers the broker lookup
 // datagram as NameServerClient and MsgUtil (002) write and read it: the header, the request
 // number, the client type, the application service and the number of brokers wanted; the answer
-// lists the stand-in's broker that serves the application service (its TCP or its TLS broker), and
+// lists the brokers that serve the application service (the stand-in's TCP or TLS broker), and
 // none for the others.
 using System;
 using System.Collections.Generic;
@@ -19,8 +19,8 @@ namespace AppServer
         // The request's message code is 3 (MsgUtil.writeHeader in NameServerClient); the answer's is the next.
         private const int MSG_BROKER_LIST = 4;
 
-        // brokers: the broker port of each application service (names compared without case)
-        public static void Listen(IPAddress[] addresses, int port, IDictionary<string, int> brokers)
+        // brokers: the broker ports of each application service, in the answer's order (names compared without case)
+        public static void Listen(IPAddress[] addresses, int port, IDictionary<string, int[]> brokers)
         {
             foreach (IPAddress address in addresses.Distinct())
             {
@@ -45,22 +45,23 @@ namespace AppServer
             }
         }
 
-        private static byte[] Answer(byte[] request, IDictionary<string, int> brokers)
+        private static byte[] Answer(byte[] request, IDictionary<string, int[]> brokers)
         {
             ProBinaryReader rq = new ProBinaryReader(new MemoryStream(request));
             MsgUtil.Header header = MsgUtil.readHeader(rq);
             int requestNumber = rq.ReadInt32();
             rq.readUTF();                       // client type ("AS")
             string service = rq.readUTF();
-            int brokerPort;
-            bool known = brokers.TryGetValue(service, out brokerPort);
+            int[] brokerPorts;
+            if (!brokers.TryGetValue(service, out brokerPorts))
+                brokerPorts = new int[0];
 
             MemoryStream answer = new MemoryStream();
             ProBinaryWriter rsp = new ProBinaryWriter(answer);
             MsgUtil.writeHeader(rsp, header.Version, MSG_BROKER_LIST);
             rsp.Write(requestNumber);
-            rsp.Write(known ? 1 : 0);
-            if (known)
+            rsp.Write(brokerPorts.Length);
+            foreach (int brokerPort in brokerPorts)
             {
                 rsp.writeUTF(service + "@localhost:" + brokerPort);    // broker UUID
                 rsp.writeUTF("localhost");

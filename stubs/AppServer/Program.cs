@@ -43,8 +43,8 @@ namespace AppServer
             if (services.Count == 0)
                 services.Add("selnorix");
             string[] served = services.ToArray();
-            Dictionary<string, int> brokers = served.Distinct(StringComparer.OrdinalIgnoreCase)
-                .ToDictionary(s => s, s => brokerPort, StringComparer.OrdinalIgnoreCase);
+            Dictionary<string, int[]> brokers = served.Distinct(StringComparer.OrdinalIgnoreCase)
+                .ToDictionary(s => s, s => new[] { brokerPort }, StringComparer.OrdinalIgnoreCase);
             string more = "";
 
             IPAddress[] loopback = Dns.GetHostAddresses("localhost");
@@ -56,7 +56,7 @@ namespace AppServer
                 Broker.Listen(loopback, sslPort, Tls.Accept);
                 string sslService;
                 if (options.TryGetValue("--ssl-service", out sslService))
-                    brokers[sslService] = sslPort;
+                    brokers[sslService] = new[] { sslPort };
                 more += ", TLS broker on localhost:" + sslPort + (sslService != null ? " (application service " + sslService + ")" : "");
             }
             if (httpPort != 0)

@@ -1,10 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
-using System.Threading;
-using Progress.Common.Extra;
-using Progress.NameServer.Util;
+using AppServer;
 using Progress.Open4GL;
 using Progress.Open4GL.Proxy;
 using Xunit;
@@ -123,57 +121,20 @@ namespace OpenEdge.Tests.OpenClient
         [Fact]
         public void SessionFreePoolTriesTheNextBrokerWhenOneFails()
         {
-            int nameServerPort;
-            using (UdpClient nameServer = NameServer(out nameServerPort, AppServerFixture.FreePort(), server.BrokerPort))
+            int nameServerPort = AppServerFixture.FreePort();      // a TCP port that is free, for UDP, as the fixtures do
+            NameServer.Listen(new[] { IPAddress.Loopback }, nameServerPort,
+                new Dictionary<string, int[]> { { "selnorix", new[] { AppServerFixture.FreePort(), server.BrokerPort } } });
+            var conn = new Connection("AppServer://localhost:" + nameServerPort + "/selnorix", "", "", "") { SessionModel = 1 };
+            var app = new OpenAppObject(conn, "selnorix");
+            try
             {
-                var conn = new Connection("AppServer://localhost:" + nameServerPort + "/selnorix", "", "", "") { SessionModel = 1 };
-                var app = new OpenAppObject(conn, "selnorix");
-                try
-                {
-                    Assert.Equal(true, Info(app)[1]);
-                }
-                finally
-                {
-                    app.Dispose();
-                    conn.ReleaseConnection();
-                }
+                Assert.Equal(true, Info(app)[1]);
             }
-        }
-
-        // A NameServer that lists these broker ports, in this order, for every application service.
-        private static UdpClient NameServer(out int port, params int[] brokerPorts)
-        {
-            var udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
-            port = ((IPEndPoint)udp.Client.LocalEndPoint).Port;
-            new Thread(() =>
+            finally
             {
-                try
-                {
-                    while (true)
-                    {
-                        IPEndPoint from = null;
-                        var request = new ProBinaryReader(new MemoryStream(udp.Receive(ref from)));
-                        MsgUtil.Header header = MsgUtil.readHeader(request);
-                        var answer = new MemoryStream();
-                        var writer = new ProBinaryWriter(answer);
-                        MsgUtil.writeHeader(writer, header.Version, 4);
-                        writer.Write(request.ReadInt32());
-                        writer.Write(brokerPorts.Length);
-                        foreach (int brokerPort in brokerPorts)
-                        {
-                            writer.writeUTF("broker" + brokerPort);
-                            writer.writeUTF("localhost");
-                            writer.Write(brokerPort);
-                            writer.Write(1);
-                        }
-                        writer.Flush();
-                        udp.Send(answer.ToArray(), (int)answer.Length, from);
-                    }
-                }
-                catch (ObjectDisposedException) { }
-                catch (SocketException) { }
-            }) { IsBackground = true }.Start();
-            return udp;
+                app.Dispose();
+                conn.ReleaseConnection();
+            }
         }
     }
 
